@@ -1,0 +1,48 @@
+using System;
+using System.Threading.Tasks;
+using WELTERIA.Core.Collection;
+
+namespace WELTERIA.Core.Threading
+{
+    public class RunningTaskList : IDisposable
+    {
+        public Task[] GetRunningTasks()
+        {
+            return _taskList.ToArray();
+        }
+
+        /// <summary>
+        /// This is async void, so callers cannot await it. A task that faults or is cancelled skips
+        /// Remove and stays in the list.
+        /// </summary>
+        public async void MonitorTaskAsync(Task task)
+        {
+            try
+            {
+                _taskList.Add(task);
+                await task;
+                _taskList.Remove(task);
+            }
+            catch
+            { }
+        }
+
+        public async Task WaitAllTaskCompletedAsync()
+        {
+            var tasks = this.GetRunningTasks();
+            // Loops because tasks added during the wait are picked up by the next snapshot.
+            while (tasks.Length > 0)
+            {
+                await Task.WhenAll(tasks);
+                tasks = this.GetRunningTasks();
+            }
+        }
+
+        public void Dispose()
+        {
+            _taskList.Dispose();
+        }
+
+        private readonly ConcurrentHashSet<Task> _taskList = new ConcurrentHashSet<Task>();
+    }
+}
