@@ -138,7 +138,8 @@ namespace WELTERIA.Core.Loggers
                 }
                 else
                 {
-                    return new FileLogger(configString, false, true, true, true);
+                    // Blank flags after a single '>' leave the path before it.
+                    return new FileLogger(parts.Length == 2 ? parts[0] : configString, false, true, true, true);
                 }
             }
         }

@@ -28,7 +28,11 @@ namespace WELTERIA.Core.Threading
             var thread = _thread;
             if (thread != null)
             {
-                _thread = null;
+                // Cleared under the lock, so the worker never resets the event after this.
+                lock (_lock)
+                {
+                    _thread = null;
+                }
                 // Wakes the worker so it sees the cleared thread.
                 _manualResetEvent.Set();
                 thread.Join(1000);
@@ -47,7 +51,8 @@ namespace WELTERIA.Core.Threading
 
         private void Run()
         {
-            while (_thread != null)
+            var running = true;
+            while (running)
             {
                 _manualResetEvent.Wait();
 
@@ -60,8 +65,10 @@ namespace WELTERIA.Core.Threading
                     _dataList = new List<T>();
                     // Resetting inside the lock, right after the swap, means any item added later
                     // is followed by a new Set, so it is never left waiting. Once disposal has
-                    // cleared the thread, the event stays set so the loop can exit.
-                    if (_thread != null)
+                    // cleared the thread, the event stays set, and this pass, which holds every
+                    // item added before Dispose, is the last.
+                    running = _thread != null;
+                    if (running)
                     {
                         _manualResetEvent.Reset();
                     }
