@@ -58,8 +58,8 @@ namespace WELTERIA.Core.Configuration
 		}
 
 		/// <summary>
-		/// Accumulates pairs in one dictionary; Build hands that same dictionary to the result, so
-		/// calling MergeWith or Set after Build changes the built config.
+		/// Accumulates pairs in one dictionary; Build hands a copy of it to the result, so calling
+		/// MergeWith or Set after Build leaves the built config as it is.
 		/// </summary>
 		private class AppConfigBuilder : IBuilder
 		{
@@ -88,7 +88,7 @@ namespace WELTERIA.Core.Configuration
 
 			public AppConfig Build()
 			{
-				return new AppConfig(_caseSensitiveKey, _config);
+				return new AppConfig(_caseSensitiveKey, new Dictionary<string, string>(_config, _config.Comparer));
 			}
 		}
 
@@ -108,12 +108,11 @@ namespace WELTERIA.Core.Configuration
 		}
 
 		/// <summary>
-		/// The new instance shares this instance's dictionary, so the merged pairs also appear in
-		/// this config.
+		/// The new instance gets a copy of this instance's dictionary, so this config stays as it is.
 		/// </summary>
 		public AppConfig MergeWith(IEnumerable<KeyValuePair<string, string>> configValues)
 		{
-			var newConfig = new AppConfig(_caseSensitiveKey, _config);
+			var newConfig = new AppConfig(_caseSensitiveKey, new Dictionary<string, string>(_config, _config.Comparer));
 
 			foreach (var kv in configValues)
 				newConfig._config[kv.Key] = kv.Value;

@@ -38,7 +38,7 @@ namespace WELTERIA.Core.Loggers
             // writes later.
             try
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(_logFilepath));
+                Directory.CreateDirectory(Path.GetDirectoryName(String.Format(_logFilepath, DateTime.Now)));
             }
             catch { }
         }
@@ -102,9 +102,12 @@ namespace WELTERIA.Core.Loggers
             try
             {
                 // The path is run through String.Format with the entry timestamp. A path like
-                // "app_{0:yyyyMMdd}.log" therefore starts a new file each day. Braces that are not
-                // a valid format make every write fail silently.
-                File.AppendAllText(String.Format(_logFilepath, log.Timestamp), $"[{log.Timestamp:yyyy-MM-dd HH:mm:ss.fff}][{log.Type}]" + string.Join(string.Empty, log.Tags.Select(p => $"[{p}]")) + " " + log.Message + Environment.NewLine);
+                // "{0:yyyyMM}/app_{0:yyyyMMdd}.log" therefore starts a new file each day, in a
+                // folder made when needed. Braces that are not a valid format make every write
+                // fail silently.
+                var logFilepath = String.Format(_logFilepath, log.Timestamp);
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(logFilepath)));
+                File.AppendAllText(logFilepath, $"[{log.Timestamp:yyyy-MM-dd HH:mm:ss.fff}][{log.Type}]" + string.Join(string.Empty, log.Tags.Select(p => $"[{p}]")) + " " + log.Message + Environment.NewLine);
             }
             catch { }
         }

@@ -520,9 +520,9 @@ namespace WELTERIA.Core.Net
 
         public override void Close()
         {
-            // Close is called on the inner stream here. Disposal then runs again through
-            // base.Close, which calls Dispose(true).
-            _httpStream.Close();
+            // Close is called on the inner stream here, unless it is already disposed. Disposal
+            // then runs again through base.Close, which calls Dispose(true).
+            _httpStream?.Close();
             base.Close();
         }
 

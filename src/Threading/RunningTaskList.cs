@@ -12,15 +12,15 @@ namespace WELTERIA.Core.Threading
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await it. A task that faults or is cancelled skips
-        /// Remove and stays in the list.
+        /// This is async void, so callers cannot await it. A task is removed once it ends, also when
+        /// it faults or is cancelled; its exception stays with the task.
         /// </summary>
         public async void MonitorTaskAsync(Task task)
         {
             try
             {
                 _taskList.Add(task);
-                await task;
+                await Task.WhenAny(task);
                 _taskList.Remove(task);
             }
             catch

@@ -102,6 +102,10 @@ namespace WELTERIA.Core.Tests
             gate.SetResult(true);
             await waiting;
             Assert.Empty(tasks.GetRunningTasks());
+            tasks.MonitorTaskAsync(Task.FromException(new InvalidOperationException()));
+            tasks.MonitorTaskAsync(Task.FromCanceled(new CancellationToken(true)));
+            await tasks.WaitAllTaskCompletedAsync();
+            Assert.Empty(tasks.GetRunningTasks());
 
             using var cts = new CancellationTokenSource();
             var signal = cts.Token.WaitForCancelledSignalAsync();

@@ -51,8 +51,12 @@ namespace WELTERIA.Core.Tests
             Assert.Equal("3", merged["K"]);
             Assert.Equal("4", merged["x"]);
             Assert.Equal("dflt", merged.GetValueOrDefault("y", "dflt"));
+            Assert.Equal("2", insensitive["k"]);
+            Assert.Null(insensitive["x"]);
 
-            var built = AppConfig.CreateBuilder(true).Set("a", "1").MergeWith(new[] { new KeyValuePair<string, string>("a", "2") }).Build();
+            var builder = AppConfig.CreateBuilder(true).Set("a", "1").MergeWith(new[] { new KeyValuePair<string, string>("a", "2") });
+            var built = builder.Build();
+            builder.Set("a", "3");
             Assert.Equal("2", built["a"]);
             Assert.Null(built["A"]);
         }

@@ -89,7 +89,8 @@ namespace WELTERIA.Core.Tests
             Assert.Equal("hi", await _client.RequestStringResponseAsync(HttpMethod.Post, echo, new StringContent("hi")));
             Assert.Equal(new byte[] { 1, 2, 3 }, await _client.RequestByteArrayResponseAsync(HttpMethod.Post, echo, new ByteArrayContent(new byte[] { 1, 2, 3 })));
             using (var stream = await _client.RequestManagedStreamResponseAsync(HttpMethod.Post, echo, new StringContent("streamed")))
-                Assert.Equal("streamed", new StreamReader(stream).ReadToEnd());
+            using (var reader = new StreamReader(stream))
+                Assert.Equal("streamed", reader.ReadToEnd());
 
             var json = await _client.RequestJsonResponseAsync(HttpMethod.Get, echo, h => h.Authorization = new AuthenticationHeaderValue("Bearer", "t"));
             Assert.Equal("{\"method\":\"GET\",\"auth\":\"Bearer t\"}", json.SerializeToString());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -27,6 +28,8 @@ namespace WELTERIA.Core.Tests
             public Dictionary<int, string> Pairs { get; set; }
             public Dictionary<string, bool> KeyValues { get; set; }
             public IJsonValue Raw { get; set; }
+            public Dictionary<string, object> Any { get; set; }
+            public string Upper => Name?.ToUpperInvariant();
             public string Field;
         }
 
@@ -90,7 +93,8 @@ namespace WELTERIA.Core.Tests
         {
             var target = ("{\"NAME\":\"Ada\",\"years\":36,\"count\":null,\"cleared\":null,\"unknown\":1,\"color\":2,"
                 + "\"list\":[1,2],\"array\":[\"x\",null],\"map\":{\"a\":1.5},\"pairs\":[[1,\"one\"],{\"Key\":2,\"Value\":\"two\"},5],"
-                + "\"keyValues\":[{\"Key\":\"k\",\"Value\":true}],\"raw\":{\"deep\":[1]},\"field\":\"f\"}").DeserializeTo<Target>();
+                + "\"keyValues\":[{\"Key\":\"k\",\"Value\":true}],\"raw\":{\"deep\":[1]},\"field\":\"f\","
+                + "\"any\":{\"o\":{\"a\":1},\"l\":[1],\"s\":\"x\"},\"upper\":\"ADA\"}").DeserializeTo<Target>();
 
             Assert.Equal("Ada", target.Name);
             Assert.Equal(36, target.Age);
@@ -105,6 +109,9 @@ namespace WELTERIA.Core.Tests
             Assert.True(target.KeyValues["k"]);
             Assert.Equal("{\"deep\":[1]}", target.Raw.SerializeToString());
             Assert.Equal("f", target.Field);
+            Assert.Equal("{\"a\":1}", ((IJsonValue)target.Any["o"]).SerializeToString());
+            Assert.Equal("[1]", ((IJsonValue)target.Any["l"]).SerializeToString());
+            Assert.Equal("x", target.Any["s"]);
         }
 
         [Fact]
@@ -168,9 +175,21 @@ namespace WELTERIA.Core.Tests
                 + "\"When\":\"2026-01-02T03:04:05.0000000Z\",\"Number\":-2.5,"
                 + "\"User\":{\"Id\":\"u\",\"Name\":null,\"Email\":null,\"ContactNumber\":null,\"EntityList\":[]}}";
 
-            Assert.Equal(expected, obj.JsonSerializeToString());
-            Assert.Equal(expected, obj.ToJsonValue().SerializeToString());
-            Assert.Equal(expected, expected.DeserializeToJsonValue().SerializeToString());
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(culture.Name) { NumberFormat = { NumberDecimalSeparator = ",", NumberGroupSeparator = "." } };
+            try
+            {
+                Assert.Equal(expected, obj.JsonSerializeToString());
+                Assert.Equal(expected, obj.ToJsonValue().SerializeToString());
+                Assert.Equal(expected, expected.DeserializeToJsonValue().SerializeToString());
+                Assert.Equal(1.5m, "\"1.5\"".DeserializeTo<decimal>());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            var when = obj.When.JsonSerializeToString().DeserializeTo<DateTime>();
+            Assert.Equal((obj.When, DateTimeKind.Utc), (when, when.Kind));
 
             var error = (JsonObject)new InvalidOperationException("outer", new ArgumentException("inner")).ToJsonValue();
             Assert.Equal("System.InvalidOperationException", error["ExceptionType"].ToString());

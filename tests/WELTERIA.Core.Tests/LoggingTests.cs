@@ -107,10 +107,10 @@ namespace WELTERIA.Core.Tests
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             try
             {
-                var logger = new FileLogger.Factory().Create(Path.Combine(dir, "app_{0:yyyyMMdd}.log") + ">INFO|err");
+                var logger = new FileLogger.Factory().Create(Path.Combine(dir, "{0:yyyyMM}", "app_{0:yyyyMMdd}.log") + ">INFO|err");
                 WriteAllLevels(logger);
 
-                var lines = File.ReadAllLines(Path.Combine(dir, $"app_{DateTime.Now:yyyyMMdd}.log"));
+                var lines = File.ReadAllLines(Path.Combine(dir, $"{DateTime.Now:yyyyMM}", $"app_{DateTime.Now:yyyyMMdd}.log"));
                 Assert.Equal(2, lines.Length);
                 Assert.Matches(@"^\[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}\]\[NFO\]\[t\] info$", lines[0]);
                 Assert.EndsWith("[ERR][t] error", lines[1]);
