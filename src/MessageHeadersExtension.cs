@@ -120,22 +120,22 @@ namespace WELTERIA.Core
         /// </summary>
         public static void SetMessageType(this MessageHeaders headers, string messageType)
         {
-            headers.SetString("Type", messageType);
+            headers.SetString(MessageHeaderKeys.Type, messageType);
         }
 
         public static string GetMessageType(this MessageHeaders headers)
         {
-            return headers.GetString("Type");
+            return headers.GetString(MessageHeaderKeys.Type);
         }
 
         public static void SetAppId(this MessageHeaders headers, string appId)
         {
-            headers.SetString("AppId", appId);
+            headers.SetString(MessageHeaderKeys.AppId, appId);
         }
 
         public static string GetAppId(this MessageHeaders headers)
         {
-            return headers.GetString("AppId");
+            return headers.GetString(MessageHeaderKeys.AppId);
         }
 
         /// <summary>
@@ -143,33 +143,33 @@ namespace WELTERIA.Core
         /// </summary>
         public static void SetAppContext(this MessageHeaders headers, JsonObject appContext)
         {
-            headers["AppContext"] = appContext;
+            headers[MessageHeaderKeys.AppContext] = appContext;
         }
 
         public static JsonObject GetAppContext(this MessageHeaders headers)
         {
             // A missing header gives null. A header holding another JSON type throws
             // InvalidCastException.
-            return (JsonObject)headers["AppContext"];
+            return (JsonObject)headers[MessageHeaderKeys.AppContext];
         }
 
         public static void SetUserInfo(this MessageHeaders headers, UserInfo userInfo)
         {
             // Stored as JSON and mapped back by GetUserInfo, so its members must survive that
             // round trip.
-            headers["UserInfo"] = userInfo.ToJsonValue();
+            headers[MessageHeaderKeys.UserInfo] = userInfo.ToJsonValue();
         }
 
         public static UserInfo GetUserInfo(this MessageHeaders headers)
         {
-            var value = headers["UserInfo"];
+            var value = headers[MessageHeaderKeys.UserInfo];
             // Null when the header is missing.
             return value?.MapTo<UserInfo>();
         }
 
         public static bool TryGetUserInfo(this MessageHeaders headers, out UserInfo userInfo)
         {
-            if (headers.TryGetValue("UserInfo", out var value) && value != null)
+            if (headers.TryGetValue(MessageHeaderKeys.UserInfo, out var value) && value != null)
             {
                 userInfo = value.MapTo<UserInfo>();
                 return true;
@@ -182,19 +182,19 @@ namespace WELTERIA.Core
         public static void SetAttachments(this MessageHeaders headers, List<AttachmentInfo> attachments)
         {
             // Stored as JSON and read back by GetAttachments through MapTo.
-            headers["Attachments"] = attachments.ToJsonValue();
+            headers[MessageHeaderKeys.Attachments] = attachments.ToJsonValue();
         }
 
         public static List<AttachmentInfo> GetAttachments(this MessageHeaders headers)
         {
-            var value = headers["Attachments"];
+            var value = headers[MessageHeaderKeys.Attachments];
             // Null when the header is missing.
             return value?.MapTo<List<AttachmentInfo>>();
         }
 
         public static bool TryGetAttachments(this MessageHeaders headers, out List<AttachmentInfo> attachments)
         {
-            if (headers.TryGetValue("Attachments", out var value) && value != null)
+            if (headers.TryGetValue(MessageHeaderKeys.Attachments, out var value) && value != null)
             {
                 attachments = value.MapTo<List<AttachmentInfo>>();
                 return true;
@@ -206,57 +206,57 @@ namespace WELTERIA.Core
 
         public static void SetMethodName(this MessageHeaders headers, string methodName)
         {
-            headers.SetString("Method", methodName);
+            headers.SetString(MessageHeaderKeys.Method, methodName);
         }
 
         public static string GetMethodName(this MessageHeaders headers)
         {
-            return headers.GetString("Method");
+            return headers.GetString(MessageHeaderKeys.Method);
         }
 
         public static void SetBearerToken(this MessageHeaders headers, string bearerToken)
         {
-            headers.SetString("BearerToken", bearerToken);
+            headers.SetString(MessageHeaderKeys.BearerToken, bearerToken);
         }
 
         public static string GetBearerToken(this MessageHeaders headers)
         {
-            return headers.GetString("BearerToken");
+            return headers.GetString(MessageHeaderKeys.BearerToken);
         }
 
         public static bool TryGetBearerToken(this MessageHeaders headers, out string bearerToken)
         {
-            return headers.TryGetString("BearerToken", out bearerToken);
+            return headers.TryGetString(MessageHeaderKeys.BearerToken, out bearerToken);
         }
 
         public static void SetFailReason(this MessageHeaders headers, string failReason)
         {
-            headers.SetString("FailReason", failReason);
+            headers.SetString(MessageHeaderKeys.FailReason, failReason);
         }
 
         public static string GetFailReason(this MessageHeaders headers)
         {
-            return headers.GetString("FailReason");
+            return headers.GetString(MessageHeaderKeys.FailReason);
         }
 
         public static void SetFailMessage(this MessageHeaders headers, string failMessage)
         {
-            headers.SetString("FailMessage", failMessage);
+            headers.SetString(MessageHeaderKeys.FailMessage, failMessage);
         }
 
         public static string GetFailMessage(this MessageHeaders headers)
         {
-            return headers.GetString("FailMessage");
+            return headers.GetString(MessageHeaderKeys.FailMessage);
         }
 
         public static void SetExceptionType(this MessageHeaders headers, string exceptionType)
         {
-            headers.SetString("ExceptionType", exceptionType);
+            headers.SetString(MessageHeaderKeys.ExceptionType, exceptionType);
         }
 
         public static string GetExceptionType(this MessageHeaders headers)
         {
-            return headers.GetString("ExceptionType");
+            return headers.GetString(MessageHeaderKeys.ExceptionType);
         }
 
         /// <summary>
@@ -264,13 +264,13 @@ namespace WELTERIA.Core
         /// </summary>
         public static void SetHttpStatusCode(this MessageHeaders headers, int httpStatusCode)
         {
-            headers["HttpStatusCode"] = new JsonNumber(httpStatusCode);
+            headers[MessageHeaderKeys.HttpStatusCode] = new JsonNumber(httpStatusCode);
         }
 
         public static int? GetHttpStatusCode(this MessageHeaders headers)
         {
             // Null when the header is absent or holds null.
-            return headers.TryGetValue("HttpStatusCode", out var value)
+            return headers.TryGetValue(MessageHeaderKeys.HttpStatusCode, out var value)
                 ? (int?)value?.ToInt32()
                 : null;
         }

@@ -58,7 +58,7 @@ namespace WELTERIA.Core
         {
             // Reason is "Error". The content built by ResponseWithFailure is then replaced with
             // Error and ErrorDetails fields.
-            var response = request.ResponseWithFailure("Error", error, errorDetails);
+            var response = request.ResponseWithFailure(MessageResponseFailReasons.Error, error, errorDetails);
             response.Content = new
                                {
                                    Error = error,
@@ -69,7 +69,7 @@ namespace WELTERIA.Core
 
         public static MessageResponse ResponseWith(this MessageRequest request, HttpErrorStatusCodeException httpError, string errorMessage)
         {
-            var response = request.ResponseWithFailure("HttpError", errorMessage);
+            var response = request.ResponseWithFailure(MessageResponseFailReasons.HttpError, errorMessage);
             response.Headers.SetExceptionType(httpError.GetType().FullName);
             // The numeric code is kept so the receiver can read it with GetHttpStatusCode.
             response.Headers.SetHttpStatusCode((int)httpError.StatusCode);
@@ -100,7 +100,7 @@ namespace WELTERIA.Core
             {
                 // Reason is "Exception", the type name goes in a header, and the exception itself
                 // is serialized into Content.
-                var response = request.ResponseWithFailure("Exception", e.Message);
+                var response = request.ResponseWithFailure(MessageResponseFailReasons.Exception, e.Message);
                 response.Headers.SetExceptionType(e.GetType().FullName);
                 response.Content = e.ToJsonValue();
                 return response;
