@@ -98,7 +98,7 @@ namespace WELTERIA.Core
             return _headers.GetEnumerator();
         }
 
-        bool System.Collections.Generic.ICollection<System.Collections.Generic.KeyValuePair<System.String,WELTERIA.Core.Text.Json.IJsonValue>>.IsReadOnly
+        bool ICollection<KeyValuePair<string, IJsonValue>>.IsReadOnly
         {
             get
             {

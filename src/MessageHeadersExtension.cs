@@ -52,7 +52,7 @@ namespace WELTERIA.Core
         /// </summary>
         public static decimal? GetNumber(this MessageHeaders headers, string key)
         {
-            return headers.TryGetValue(key, out var value) ? (decimal?)value?.ToDecimal() : null;
+            return headers.TryGetValue(key, out var value) ? value?.ToDecimal() : null;
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace WELTERIA.Core
         {
             // Null when the header is absent or holds null.
             return headers.TryGetValue(MessageHeaderKeys.HttpStatusCode, out var value)
-                ? (int?)value?.ToInt32()
+                ? value?.ToInt32()
                 : null;
         }
     }

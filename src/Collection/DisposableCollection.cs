@@ -14,10 +14,10 @@ namespace WELTERIA.Core.Collection
 		{
 			// The stack is detached before draining, so items added after Dispose starts are
 			// dropped, not disposed.
-			var disposableQueue = _disposables;
+			var disposables = _disposables;
 			_disposables = null;
-			if (disposableQueue != null)
-				while (disposableQueue.TryPop(out var disposable))
+			if (disposables != null)
+				while (disposables.TryPop(out var disposable))
 					disposable.Dispose();
 		}
 

@@ -313,7 +313,7 @@ namespace WELTERIA.Core.Net
             string json = await client.RequestStringResponseAsync(method, requestUri, requestHeadersOption, requestContent, cancellationToken);
             // A body that is empty or only whitespace gives null instead of a parse error. An
             // example is a 204 reply.
-            return !json.NotBlank() ? null : json.DeserializeToJsonValue();
+            return json.IsBlank() ? null : json.DeserializeToJsonValue();
         }
 
 
